@@ -44,11 +44,6 @@ namespace UnityEngine
                     }
                 }
             }
-            foreach (var component in copies.Values.OfType<Component>())
-            {
-                SendMessage(component, "Awake");
-                SendMessage(component, "OnEnable");
-            }
             return (T)(Object)copy;
         }
 
