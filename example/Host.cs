@@ -29,7 +29,9 @@ namespace Example
         {
             // A single-player game is its own host.
             NetworkServer.active = true;
-            Spawn("PlayerMaster").AddComponent<CharacterMaster>().bodyInstanceObject = Spawn("PlayerBody");
+            var player = Spawn("PlayerMaster").AddComponent<CharacterMaster>();
+            player.bodyInstanceObject = Spawn("PlayerBody");
+            LocalUserManager.firstLocalUser = new LocalUser { cachedMaster = player };
             plugin = Spawn("BepInEx_Manager");
             plugin.AddComponent<VoiceActedMithrix.VoiceActedMithrix>();
         }
@@ -42,7 +44,6 @@ namespace Example
             var menu = Spawn("MainMenu");
             var safeZone = Under(menu, "MENU: Title/TitleMenu/SafeZone");
             description = Under(safeZone, "GenericMenuButtonPanel/JuicePanel/DescriptionPanel, Naked/ContentSizeFitter/DescriptionText").AddComponent<LanguageTextMeshController>();
-            Spawn("MainCamera").AddComponent<Camera>();
             menu.AddComponent<MainMenuController>();
             // The menu starts in the first frame and adds the panel; its buttons start in the next.
             UnityEngine.Time.Pass(2 * UnityEngine.Time.fixedDeltaTime);

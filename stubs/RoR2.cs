@@ -33,6 +33,20 @@ namespace RoR2
         private void OnDisable() => instancesList.Remove(this);
     }
 
+    /// <summary>A player at this machine.</summary>
+    public class LocalUser
+    {
+        public CharacterMaster cachedMaster;
+    }
+
+    public static class LocalUserManager
+    {
+        /// <summary>Stand-in only: the player at this machine, whom the host signs in.</summary>
+        public static LocalUser firstLocalUser;
+
+        public static LocalUser GetFirstLocalUser() => firstLocalUser;
+    }
+
     public abstract class ChatMessageBase
     {
         public abstract string ConstructChatString();

@@ -224,14 +224,8 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        private static readonly List<Camera> enabledCameras = new List<Camera>();
-
-        /// <summary>The live camera enabled last.</summary>
-        public static Camera current => enabledCameras.LastOrDefault(camera => camera);
-
-        private void OnEnable() => enabledCameras.Add(this);
-
-        private void OnDisable() => enabledCameras.Remove(this);
+        /// <summary>Set only while a camera renders; nothing renders here.</summary>
+        public static Camera current => null;
     }
 
     /// <summary>Nothing here draws, so a color keeps nothing.</summary>

@@ -1,4 +1,6 @@
 using R2API;
+using RoR2;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -55,8 +57,16 @@ namespace Tests
         [Fact]
         public void SolusHeartLineIsVoicedOnThePlayersBody()
         {
-            Start().Speak("SolusHeartBody", "SOLUSHEART_SEE_1");
+            var host = Start();
+            host.Speak("SolusHeartBody", "SOLUSHEART_SEE_1");
             Assert.Equal(1, Posts("VAMR_0_SOLUSHEART_SEE_1", "PlayerBody"));
+
+            // The player dies while the line plays and comes back in a new body: the heart speaks on.
+            UnityEngine.Object.Destroy(GameObject.Find("PlayerBody"));
+            GameObject.Find("PlayerMaster").GetComponent<CharacterMaster>().bodyInstanceObject = host.Spawn("PlayerBody");
+            host.Wait(3);
+            host.Speak("SolusHeartBody", "SOLUSHEART_SEE_2");
+            Assert.Equal(1, Posts("VAMR_0_SOLUSHEART_SEE_2", "PlayerBody"));
         }
 
         [Fact]
@@ -148,8 +158,18 @@ namespace Tests
         [Fact]
         public void PlayerSourcedVoiceIsPostedOnThePlayersMaster()
         {
-            Start("[Settings]\nUse Player As Voice Source = true\n").Speak("BrotherBody", "BROTHER_SEE_1");
-            Assert.Equal(1, Posts("VAMR_0_BROTHER_SEE_1", "PlayerMaster"));
+            // Another player's master came first, as the host's own does on a client.
+            var other = new GameObject("OtherPlayerMaster");
+            other.AddComponent<CharacterMaster>();
+            try
+            {
+                Start("[Settings]\nUse Player As Voice Source = true\n").Speak("BrotherBody", "BROTHER_SEE_1");
+                Assert.Equal(1, Posts("VAMR_0_BROTHER_SEE_1", "PlayerMaster"));
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(other);
+            }
         }
 
         [Fact]
@@ -171,7 +191,7 @@ namespace Tests
             Assert.Equal("Mithrix Voice: ActorBeta", host.Click("B1"));
             Assert.Contains("Mithrix VA = 1", File.ReadAllText(ConfigFile));
             Assert.Contains("bank unloaded: vamithrixredux.bnk\nbank loaded: vakkingmithrix.bnk", Output);
-            Assert.Equal(1, Posts("VAMR_1_BROTHER_SAMPLE", "MainCamera"));
+            Assert.Equal(1, Posts("VAMR_1_BROTHER_SAMPLE", "B1"));
         }
 
         [Fact]

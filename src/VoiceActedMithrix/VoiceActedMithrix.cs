@@ -284,7 +284,7 @@ namespace VoiceActedMithrix
             var newMB = sourceObject.GetComponent<BossVoiceComponent>();
             if (!newMB) newMB = sourceObject.AddComponent<BossVoiceComponent>();
 
-            // Takes the first character master; bodyInstanceObject is used as the emitter.
+            // Takes the local player's master; bodyInstanceObject is used as the emitter.
             var localPlayer = GetLocalPlayer();
 
             newMB.TryVoiceLine(new BossLineEvent(eventName, localPlayer.bodyInstanceObject, sourceObject));
@@ -360,11 +360,11 @@ namespace VoiceActedMithrix
         }
 
         /// <summary>
-        /// Returns the first entry in the game's master list and assumes at least one exists.
+        /// Returns the master of the first local user and assumes that user has one.
         /// </summary>
         internal static RoR2.CharacterMaster GetLocalPlayer()
         {
-            return RoR2.CharacterMaster.readOnlyInstancesList[0];
+            return RoR2.LocalUserManager.GetFirstLocalUser().cachedMaster;
         }
 
         /// <summary>
@@ -457,8 +457,8 @@ namespace VoiceActedMithrix
         }
 
         /// <summary>
-        /// The queue state is cleared only on the host, and only if both source and owner still
-        /// exist. Otherwise playingLine stays set until PlaySound resets it.
+        /// The queue state is cleared only on the host, and only if the owner still exists. A
+        /// gone source, such as a player's body after death, does not keep the owner's queue stuck.
         /// </summary>
         private void EndEventCallback(object in_cookie, AkCallbackType callbackType, object in_info)
         {
@@ -466,7 +466,7 @@ namespace VoiceActedMithrix
             {
                 if (NetworkServer.active)
                 {
-                    if (!source || !owner) return;
+                    if (!owner) return;
                     var bossVoice = owner.GetComponent<BossVoiceComponent>();
                     // The owner may lack a component, for example a routed death-line object, so
                     // one is added before being reset.
@@ -543,9 +543,10 @@ namespace VoiceActedMithrix
             {
                 angy = true;
                 BossLineEvent angyLine;
-                // Objects whose name contains "FalseSon" get the False Son retort. Others get the
-                // Mithrix retort, in its hurt form once any BROTHERHURT line has been heard.
-                if (gameObject.name.Contains("FalseSon")) angyLine = new BossLineEvent("VAMR_" + Configuration.FalseSonVoice.Value + "_FALSESON_QUEUEFULL", source, source, true);
+                // Objects whose name contains "FalseSon", and the scene object that holds False
+                // Son's routed death lines, get the False Son retort. Others get the Mithrix
+                // retort, in its hurt form once any BROTHERHURT line has been heard.
+                if (gameObject.name.Contains("FalseSon") || gameObject.name == "MeridianEventTriggerCore") angyLine = new BossLineEvent("VAMR_" + Configuration.FalseSonVoice.Value + "_FALSESON_QUEUEFULL", source, source, true);
                 else angyLine = hurt ? new BossLineEvent("VAMR_" + Configuration.MithrixVoice.Value + "_BROTHERHURT_QUEUEFULL", source, source, true) : new BossLineEvent("VAMR_" + Configuration.MithrixVoice.Value + "_BROTHER_QUEUEFULL", source, source, true);
                 queuedLines.Add(angyLine);
                 angyCounter = 2;

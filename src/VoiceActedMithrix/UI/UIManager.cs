@@ -241,9 +241,9 @@ namespace VoiceActedMithrix.UI
         private void PlaySampleLine(int index, string token)
         {
             // The event name is built from the index and the token. For example, index 1 with
-            // BROTHER_SAMPLE gives "VAMR_1_BROTHER_SAMPLE". It is posted on the game object of
-            // Camera.current.
-            AkSoundEngine.PostEvent(string.Format("VAMR_{0}_{1}", index, token), Camera.current.gameObject);
+            // BROTHER_SAMPLE gives "VAMR_1_BROTHER_SAMPLE". It is posted on the button's own game
+            // object, as Camera.current is null outside a camera's render callbacks.
+            AkSoundEngine.PostEvent(string.Format("VAMR_{0}_{1}", index, token), gameObject);
         }
     }
 }
