@@ -3,7 +3,6 @@
 // its On.* hooks, with its own body as the innermost orig.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using MonoMod.RuntimeDetour;
 using UnityEngine;
 using Game = RoR2;
@@ -23,14 +22,7 @@ namespace RoR2
 
     public class CharacterMaster : MonoBehaviour
     {
-        private static readonly List<CharacterMaster> instancesList = new List<CharacterMaster>();
-        public static readonly ReadOnlyCollection<CharacterMaster> readOnlyInstancesList = instancesList.AsReadOnly();
-
         public GameObject bodyInstanceObject;
-
-        private void OnEnable() => instancesList.Add(this);
-
-        private void OnDisable() => instancesList.Remove(this);
     }
 
     /// <summary>A player at this machine.</summary>

@@ -222,12 +222,6 @@ namespace UnityEngine
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)random.NextDouble() * (maxInclusive - minInclusive);
     }
 
-    public class Camera : Behaviour
-    {
-        /// <summary>Set only while a camera renders; nothing renders here.</summary>
-        public static Camera current => null;
-    }
-
     /// <summary>Nothing here draws, so a color keeps nothing.</summary>
     public struct Color
     {

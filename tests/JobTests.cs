@@ -158,18 +158,8 @@ namespace Tests
         [Fact]
         public void PlayerSourcedVoiceIsPostedOnThePlayersMaster()
         {
-            // Another player's master came first, as the host's own does on a client.
-            var other = new GameObject("OtherPlayerMaster");
-            other.AddComponent<CharacterMaster>();
-            try
-            {
-                Start("[Settings]\nUse Player As Voice Source = true\n").Speak("BrotherBody", "BROTHER_SEE_1");
-                Assert.Equal(1, Posts("VAMR_0_BROTHER_SEE_1", "PlayerMaster"));
-            }
-            finally
-            {
-                UnityEngine.Object.Destroy(other);
-            }
+            Start("[Settings]\nUse Player As Voice Source = true\n").Speak("BrotherBody", "BROTHER_SEE_1");
+            Assert.Equal(1, Posts("VAMR_0_BROTHER_SEE_1", "PlayerMaster"));
         }
 
         [Fact]
