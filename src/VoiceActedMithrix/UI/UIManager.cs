@@ -81,18 +81,18 @@ namespace VoiceActedMithrix.UI
         /// </summary>
         private static HGButton ModifyButton(GameObject button)
         {
-            var b1Component = button.AddComponent<VoiceChanger>();
-            var b1HGButton = button.AddComponent<HGButton>();
-            b1HGButton.targetGraphic = button.GetComponent<Image>();
-            b1HGButton.selectOnPointerEnter = true;
-            b1HGButton.submitOnPointerUp = true;
-            b1HGButton.updateTextOnHover = true;
-            b1HGButton.allowAllEventSystems = true;
-            b1HGButton.colors = colors;
+            button.AddComponent<VoiceChanger>();
+            var hgButton = button.AddComponent<HGButton>();
+            hgButton.targetGraphic = button.GetComponent<Image>();
+            hgButton.selectOnPointerEnter = true;
+            hgButton.submitOnPointerUp = true;
+            hgButton.updateTextOnHover = true;
+            hgButton.allowAllEventSystems = true;
+            hgButton.colors = colors;
 
-            var yeah = button.AddComponent<LanguageTextMeshController>();
+            button.AddComponent<LanguageTextMeshController>();
 
-            return b1HGButton;
+            return hgButton;
         }
 
         private static void RegisterTokens()
@@ -109,13 +109,13 @@ namespace VoiceActedMithrix.UI
             // searched.
             orig.Invoke(self);
 
-            var siblingPanel = self.transform.Find("MENU: Title/TitleMenu/SafeZone");
+            var safeZone = self.transform.Find("MENU: Title/TitleMenu/SafeZone");
             // If the menu path is absent, no panel is added.
-            if (siblingPanel == null) return;
+            if (safeZone == null) return;
 
             // The panel is a child of the SafeZone, so it sits alongside the rest of the title
             // menu.
-            instance = GameObject.Instantiate(prefab, siblingPanel);
+            instance = GameObject.Instantiate(prefab, safeZone);
 
             var b1 = instance.transform.Find("Canvas/B1").gameObject;
             var b2 = instance.transform.Find("Canvas/B2").gameObject;
@@ -136,7 +136,7 @@ namespace VoiceActedMithrix.UI
 
             // The four buttons share the menu's own description text. Hovering any of them writes
             // its hoverToken text into that box.
-            b1HGButton.hoverLanguageTextMeshController = b2HGButton.hoverLanguageTextMeshController = b3HGButton.hoverLanguageTextMeshController = b4HGButton.hoverLanguageTextMeshController = siblingPanel.Find("GenericMenuButtonPanel/JuicePanel/DescriptionPanel, Naked/ContentSizeFitter/DescriptionText").GetComponent<LanguageTextMeshController>();
+            b1HGButton.hoverLanguageTextMeshController = b2HGButton.hoverLanguageTextMeshController = b3HGButton.hoverLanguageTextMeshController = b4HGButton.hoverLanguageTextMeshController = safeZone.Find("GenericMenuButtonPanel/JuicePanel/DescriptionPanel, Naked/ContentSizeFitter/DescriptionText").GetComponent<LanguageTextMeshController>();
 
             // Only a click passes true, which changes the setting and plays a sample. Start passes
             // false, so it only shows the current choice.
