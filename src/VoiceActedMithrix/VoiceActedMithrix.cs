@@ -245,13 +245,13 @@ namespace VoiceActedMithrix
             if (Configuration.DisableMithrixVoice.Value) return;
             var eventName = GetModifiedToken(token, Configuration.MithrixVoice.Value);
 
-            var newMB = sourceObject.GetComponent<BossVoiceComponent>();
-            if (!newMB)
+            var bossVoice = sourceObject.GetComponent<BossVoiceComponent>();
+            if (!bossVoice)
             {
-                newMB = sourceObject.AddComponent<BossVoiceComponent>();
-                newMB.canBeAngy = true;
+                bossVoice = sourceObject.AddComponent<BossVoiceComponent>();
+                bossVoice.canBeAngy = true;
             }
-            newMB.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
+            bossVoice.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
         }
 
         private static void FalseSonSpeak(string token, GameObject sourceObject)
@@ -263,13 +263,13 @@ namespace VoiceActedMithrix
             // voice component is attached there instead of on the boss.
             if (eventName.Contains("_DEATH_") || eventName.Contains("PURIFICATION")) sourceObject = GameObject.Find("MeridianEventTriggerCore");
 
-            var newMB = sourceObject.GetComponent<BossVoiceComponent>();
-            if (!newMB)
+            var bossVoice = sourceObject.GetComponent<BossVoiceComponent>();
+            if (!bossVoice)
             {
-                newMB = sourceObject.AddComponent<BossVoiceComponent>();
-                newMB.canBeAngy = true;
+                bossVoice = sourceObject.AddComponent<BossVoiceComponent>();
+                bossVoice.canBeAngy = true;
             }
-            newMB.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
+            bossVoice.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
         }
 
         /// <summary>
@@ -281,23 +281,23 @@ namespace VoiceActedMithrix
             if (Configuration.DisableSolusVoice.Value) return;
             var eventName = GetModifiedToken(token, Configuration.SolusHeartVoice.Value);
 
-            var newMB = sourceObject.GetComponent<BossVoiceComponent>();
-            if (!newMB) newMB = sourceObject.AddComponent<BossVoiceComponent>();
+            var bossVoice = sourceObject.GetComponent<BossVoiceComponent>();
+            if (!bossVoice) bossVoice = sourceObject.AddComponent<BossVoiceComponent>();
 
             // Takes the local player's master; bodyInstanceObject is used as the emitter.
             var localPlayer = GetLocalPlayer();
 
-            newMB.TryVoiceLine(new BossLineEvent(eventName, localPlayer.bodyInstanceObject, sourceObject));
+            bossVoice.TryVoiceLine(new BossLineEvent(eventName, localPlayer.bodyInstanceObject, sourceObject));
         }
         private static void EchoSpeak(string token, GameObject sourceObject)
         {
             if (Configuration.DisableEchoVoice.Value) return;
             var eventName = GetModifiedToken(token, Configuration.EchoVoice.Value);
 
-            var newMB = sourceObject.GetComponent<BossVoiceComponent>();
-            if (!newMB) newMB = sourceObject.AddComponent<BossVoiceComponent>();
+            var bossVoice = sourceObject.GetComponent<BossVoiceComponent>();
+            if (!bossVoice) bossVoice = sourceObject.AddComponent<BossVoiceComponent>();
 
-            newMB.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
+            bossVoice.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
         }
 
         private static void SpexSpeak(string token, GameObject sourceObject)
@@ -306,9 +306,9 @@ namespace VoiceActedMithrix
             // Spex and CHEF have a single voice, so event names carry no voice index.
             var eventName = "VAMR_" + token;
 
-            var newMB = sourceObject.GetComponent<BossVoiceComponent>();
-            if (!newMB) newMB = sourceObject.AddComponent<BossVoiceComponent>();
-            newMB.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
+            var bossVoice = sourceObject.GetComponent<BossVoiceComponent>();
+            if (!bossVoice) bossVoice = sourceObject.AddComponent<BossVoiceComponent>();
+            bossVoice.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
         }
 
         private static void ChefSpeak(string token, GameObject sourceObject)
@@ -316,9 +316,9 @@ namespace VoiceActedMithrix
             if (Configuration.DisableChefVoice.Value) return;
             var eventName = "VAMR_" + token;
 
-            var newMB = sourceObject.GetComponent<BossVoiceComponent>();
-            if (!newMB) newMB = sourceObject.AddComponent<BossVoiceComponent>();
-            newMB.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
+            var bossVoice = sourceObject.GetComponent<BossVoiceComponent>();
+            if (!bossVoice) bossVoice = sourceObject.AddComponent<BossVoiceComponent>();
+            bossVoice.TryVoiceLine(new BossLineEvent(eventName, sourceObject, sourceObject));
         }
 
         /// <summary>
@@ -331,12 +331,12 @@ namespace VoiceActedMithrix
             orig(self, message, formatString, sound);
             var eventName = "VAMR_" + message;
 
-            var newMB = self.gameObject.GetComponent<BossVoiceComponent>();
-            if (!newMB) newMB = self.gameObject.AddComponent<BossVoiceComponent>();
+            var bossVoice = self.gameObject.GetComponent<BossVoiceComponent>();
+            if (!bossVoice) bossVoice = self.gameObject.AddComponent<BossVoiceComponent>();
 
             var localPlayer = GetLocalPlayer();
 
-            newMB.TryVoiceLine(new BossLineEvent(eventName, localPlayer.bodyInstanceObject, self.gameObject));
+            bossVoice.TryVoiceLine(new BossLineEvent(eventName, localPlayer.bodyInstanceObject, self.gameObject));
         }
 
         /// <summary>
@@ -430,10 +430,10 @@ namespace VoiceActedMithrix
         public GameObject source, owner;
         public bool angyLine;
 
-        public BossLineEvent(string name, GameObject gameObject, GameObject ownerObject, bool angy = false)
+        public BossLineEvent(string name, GameObject sourceObject, GameObject ownerObject, bool angy = false)
         {
             eventName = name;
-            source = gameObject;
+            source = sourceObject;
             angyLine = angy;
             owner = ownerObject;
         }
@@ -562,14 +562,14 @@ namespace VoiceActedMithrix
             timer = baseDelay + UnityEngine.Random.Range(-deltaDelay, deltaDelay);
             playingLine = true;
             delaying = true;
-            var playEvent = soundEvent.Play();
+            var playingID = soundEvent.Play();
             // Collects up to 10 playing ids on the source. If the new event is not among them, no
             // end callback will come, so the flags are cleared now to keep the queue from
             // stalling.
             uint[] playingIDs = new uint[10];
             uint arraySize = (uint)playingIDs.Length;
             AKRESULT result = AkSoundEngine.GetPlayingIDsFromGameObject(soundEvent.source, ref arraySize, playingIDs);
-            if (result != AKRESULT.AK_Success || !playingIDs.Contains(playEvent))
+            if (result != AKRESULT.AK_Success || !playingIDs.Contains(playingID))
                 playingLine = angy = false;
         }
     }
